@@ -41,12 +41,10 @@ namespace NorneZa.Example
                 _banner.Say("Tray icon: " + picked, picked == AgentState.Problem ? Banner.Kind.Bad : Banner.Kind.Working);
             };
 
-            // The stepper has no change event, so what it shows is reported after each gesture.
             Stepper pause = new Stepper("Pause syncing for", 30);
-            EventHandler stepped = delegate { _banner.Say("Pause for " + Stepper.Friendly(pause.Minutes), Banner.Kind.Neutral); };
-            pause.MouseDown += (s, e) => stepped(s, e);
-            pause.MouseWheel += (s, e) => stepped(s, e);
-            pause.KeyDown += (s, e) => stepped(s, e);
+            pause.MouseDown += Stepped;
+            pause.MouseWheel += Stepped;
+            pause.KeyDown += Stepped;
 
             _folder = new TextBox { Text = @"C:\Users\me\Sync", BorderStyle = BorderStyle.FixedSingle };
             Btn browse = new Btn("Browse", Btn.Kind.Ghost) { Icon = IconKind.Folder };
@@ -76,6 +74,12 @@ namespace NorneZa.Example
 
             stack.Width = ClientSize.Width;
             Height = FitHeight(Header.Height + stack.Height + footer.Height + Height - ClientSize.Height);
+        }
+
+        // The stepper has no change event, so what it shows is reported after each gesture.
+        private void Stepped(object sender, EventArgs e)
+        {
+            _banner.Say("Pause for " + Stepper.Friendly(((Stepper)sender).Minutes), Banner.Kind.Neutral);
         }
 
         protected override void OnThemePicked(ThemeMode mode)
