@@ -241,7 +241,7 @@ namespace NorneZa {
     }
 
     public int HeightFor(int width) {
-      int tileW = TileWidth(width) - UiHelpers.ToPixels(20);
+      int tileW = TileWidth(width) - UiHelpers.ToPixels(21);
       int notes = 0;
       // The control takes the height of the tallest note, so every tile spans the same height
       // whatever its text.
@@ -480,7 +480,7 @@ namespace NorneZa {
 
     public int HeightFor(int width) {
       if (string.IsNullOrEmpty(Text)) return 0;
-      return Math.Max(UiHelpers.ToPixels(22), UiHelpers.MeasureHeight(Text, Theme.Base, Math.Max(40, width - UiHelpers.ToPixels(44)))) + UiHelpers.ToPixels(20);
+      return Math.Max(UiHelpers.ToPixels(22), UiHelpers.MeasureHeight(Text, Theme.Base, Math.Max(40, width - UiHelpers.ToPixels(48)))) + UiHelpers.ToPixels(20);
     }
 
     private void Palette(out Color back, out Color ink, out IconKind icon) {
