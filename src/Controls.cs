@@ -256,9 +256,9 @@ namespace NorneZa {
     private int TileWidth(int width) { return (width - (_titles.Length - 1) * UiHelpers.ToPixels(8)) / _titles.Length; }
 
     private int HitTest(int x) {
-      int tileW = TileWidth(Width), gap = tileW + UiHelpers.ToPixels(8);
+      int tileW = TileWidth(Width), pitch = tileW + UiHelpers.ToPixels(8);
       for (int i = 0; i < _titles.Length; i++)
-        if (x >= i * gap && x < i * gap + tileW) return i;
+        if (x >= i * pitch && x < i * pitch + tileW) return i;
       return -1;
     }
 
