@@ -234,7 +234,7 @@ namespace NorneZa
                 return;
             }
             Rectangle thumb = Thumb;
-            UiHelpers.Fill(e.Graphics, thumb, (Gutter - UiHelpers.ToPixels(7)) / 2f, _dragging ? Theme.TextFaint : Theme.Track);
+            UiHelpers.Fill(e.Graphics, thumb, thumb.Width / 2f, _dragging ? Theme.TextFaint : Theme.Track);
         }
     }
 
