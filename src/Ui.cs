@@ -324,8 +324,8 @@ namespace NorneZa
             TrayIcons.DrawMark(g, new RectangleF(badge.X + UiHelpers.ToPixelsF(6), badge.Y + UiHelpers.ToPixelsF(8), UiHelpers.ToPixelsF(20), UiHelpers.ToPixelsF(17)), Color.White);
 
             int x = UiHelpers.ToPixels(64);
-            // The text width leaves 130 scaled pixels on the right for the theme button placed at
-            // Width-52.
+            // The text starts at 64 and is Width-130 wide, so it stops 66 scaled pixels short of the
+            // right edge, clear of the theme button placed at Width-52.
             UiHelpers.Draw(g, _title, Theme.Heading, Theme.Text, new Rectangle(x, UiHelpers.ToPixels(12), Width - UiHelpers.ToPixels(130), UiHelpers.ToPixels(21)), TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
             UiHelpers.Draw(g, _subtitle, Theme.Small, Theme.TextFaint, new Rectangle(x, UiHelpers.ToPixels(33), Width - UiHelpers.ToPixels(130), UiHelpers.ToPixels(17)), TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.NoPadding);
         }
